@@ -251,7 +251,7 @@ namespace DataConnection
         /// <param name="commandType"></param>
         /// <param name="commandText"></param>
         /// <returns></returns>
-        protected  DataTable ExecuteDataTable(CommandType commandType, string commandText, DbParameter[] commandParameters)
+        protected  DataTable ExecuteDataTable(CommandType commandType, string commandText, params DbParameter[] commandParameters)
         {
             DataSet ds = ExecuteDataset(commandType, commandText, commandParameters);
             if (ds != null && ds.Tables.Count > 0)
@@ -310,7 +310,7 @@ namespace DataConnection
         /// <param name="commandText">SQL语句</param>
         /// <param name="commandParameters">参数</param>
         /// <returns>执行的记录数</returns>
-        protected  int ExecuteNonQuery(CommandType commandType, string commandText, DbParameter[] commandParameters)
+        protected  int ExecuteNonQuery(CommandType commandType, string commandText, params DbParameter[] commandParameters)
         {
             return DBHELPER.ExecuteNonQuery(commandType, commandText, commandParameters);
         }
@@ -342,7 +342,7 @@ namespace DataConnection
         /// <param name="commandText">SQL语句</param>
         /// <param name="commandParameters">参数</param>
         /// <returns>查询结果集中的第一行第一列的值</returns>
-        protected  object ExecuteScalar(CommandType commandType, string commandText, DbParameter[] commandParameters)
+        protected  object ExecuteScalar(CommandType commandType, string commandText, params DbParameter[] commandParameters)
         {
             return DBHELPER.ExecuteScalar(commandType, commandText, commandParameters);
         }

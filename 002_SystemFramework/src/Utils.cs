@@ -264,6 +264,26 @@ namespace System.Framework
 		}
 
 		/// <summary>
+		/// 集合的第一项，没有则返回默认值
+		/// </summary>
+		public static T FirstDefault<T>(this List<T> list)
+		{
+			if (list.IsNull()) return default(T);
+			return list[0];
+		}
+
+		/// <summary>
+		/// DataTable 逐行转换为集合，null 返回空集合
+		/// </summary>
+		public static List<T> DataTableChangeList<T>(this DataTable dt, Func<DataRow, T> change)
+		{
+			List<T> list = new List<T>();
+			if (dt == null) return list;
+			foreach (DataRow dr in dt.Rows) list.Add(change(dr));
+			return list;
+		}
+
+		/// <summary>
 		/// 计算2进制
 		/// </summary>
 		/// <param name="arrays">几位的二进制</param>

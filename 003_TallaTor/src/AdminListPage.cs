@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Framework;
-using System.Framework.Business;
 using System.Framework.Http;
-using System.Framework.SQL;
 using System.Web;
 using System.Web.UI;
 using TallaTor.Config;
-using TallaTor.Handler;
 using TallaTor.Pages;
 using TallaTor.Entity;
 using System.Framework.Converter;

@@ -1,6 +1,5 @@
 namespace TallaTor
 {
-    using MvcExpand;
     using System;
     using System.Collections.Generic;
     using System.Framework;
@@ -237,7 +236,7 @@ namespace TallaTor
         {
             string str = string.Empty;
             long num = UpdateSQLScript.UpdateSQL(ref str);
-            if (num == 1L)
+            if (num == long.MaxValue)
             {
                 return this.RJson(2);
             }
@@ -276,7 +275,7 @@ namespace TallaTor
                 return this.RJson("图片文件不存在：" + paths);
             }
             ImageObjectInfo info = mAPCache[value];
-            if (info.Type != CutImageType.None)
+            if (info.Type != CutImageType.Cut_None)
             {
                 string ext = Path.GetExtension(path);
                 paths = string.Concat(new object[] { DateTime.Now.ToString("yy"), "/", DateTime.Now.Month, "/", DateTime.Now.Day, "/", Utils.GetGuid(0x10), ext });

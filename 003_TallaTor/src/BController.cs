@@ -2,7 +2,6 @@ using System.Framework;
 using System.Framework.Http;
 using TallaTor.Config;
 using TallaTor.Entity;
-using TallaTor.Wap;
 using TallaTor;
 
 
@@ -63,8 +62,8 @@ namespace TallaTor
         {
             return new
             {
-                status = status,
-                msg = msg
+                State = status,
+                Msg = msg
             };
         }
 
@@ -77,8 +76,8 @@ namespace TallaTor
         {
             return new
             {
-                status = 0,
-                msg = msg
+                State = 0,
+                Msg = msg
             };
         }
 
@@ -93,7 +92,7 @@ namespace TallaTor
         {
             return new
             {
-                status = 1,
+                State = 1,
                 data = value,
                 count = count
             };

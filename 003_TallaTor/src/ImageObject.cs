@@ -50,7 +50,7 @@ namespace TallaTor
                  if (System.IO.File.Exists(path))
                  {
                      //解析xml文件
-                     List<ImageObjectInfo> list = path.XmlFTT<List<ImageObjectInfo>>();
+                     List<ImageObjectInfo> list = SerializerHelp.XmlFTT<List<ImageObjectInfo>>(path);
                      return list;
                  }
              }

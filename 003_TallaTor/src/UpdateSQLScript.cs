@@ -66,7 +66,7 @@ namespace TallaTor
                 Uitls.MaxVersion = 1;//防止并发
                 HttpContext.Current.Session.Remove("UpdateSQLFile");
 
-                return 1;//全部更新完成
+                return long.MaxValue;//全部更新完成
             }
             var first = FileList.First();
             string fileName = first.Item2;

@@ -293,6 +293,8 @@ namespace System.Framework.Http
         public static void WriteCookie(string cookieName, string key, string value, int expires = 60, string domain = "")
         {
             HttpCookie cookies = HttpContext.Current.Request.Cookies[cookieName];
+            if (Array.IndexOf(HttpContext.Current.Response.Cookies.AllKeys, cookieName) >= 0)
+                cookies = HttpContext.Current.Response.Cookies[cookieName];
             if (cookies == null)
             {
                 cookies = new HttpCookie(cookieName);

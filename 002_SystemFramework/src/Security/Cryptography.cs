@@ -244,10 +244,10 @@ namespace System.Framework.Security
 
                 CryptoStream cst = new CryptoStream(ms, des.CreateDecryptor(key, IV), CryptoStreamMode.Read);
                 byte[] bit = new byte[byEnc.Length];
-                cst.Read(bit, 0, bit.Length);
+                int length = cst.Read(bit, 0, bit.Length);
                 ms.Close();
                 cst.Dispose();
-                return System.Text.Encoding.UTF8.GetString(bit);
+                return System.Text.Encoding.UTF8.GetString(bit, 0, length);
             }
             catch (CryptographicException ex)
             {
@@ -296,10 +296,10 @@ namespace System.Framework.Security
                 byte[] byte2 = new byte[inputByteArray.Length];
                 MemoryStream ms = new MemoryStream(inputByteArray);
                 CryptoStream cs = new CryptoStream(ms, rijndael.CreateDecryptor(), CryptoStreamMode.Read);
-                cs.Read(byte2, 0, byte2.Length);
+                int length = cs.Read(byte2, 0, byte2.Length);
                 cs.Close();
                 ms.Close();
-                return Encoding.UTF8.GetString(byte2);
+                return Encoding.UTF8.GetString(byte2, 0, length);
             }
             catch (Exception ex)
             {

@@ -1,12 +1,10 @@
 using System;
 using System.Framework;
-using System.Framework.SQL;
 using System.Web;
 using System.Web.UI;
 using TallaTor;
 using TallaTor.Config;
 using TallaTor.Entity;
-using TallaTor.Handler;
 using TallaTor.Pages;
 
 namespace TallaTor.Pages

@@ -9,7 +9,6 @@ using TallaTor.Entity;
 using System.Framework.Http;
 using System.Framework;
 using TallaTor;
-using System.Framework.SQL;
 
 namespace TallaTor.Pages
 {

@@ -42,7 +42,7 @@ namespace TallaTor.Pages
             catch (Exception ex)
             {
                 // Exceptions become a -500 result with the message.
-                result = new c<int, string>(-500, ex.Message);
+                result = new JsonBase(-500, ex.Message);
             }
 
             context.Response.ContentType = "application/json";

@@ -46,7 +46,7 @@ namespace TallaTor.Pages
             string savePath = HChange.GetFileMapPath(new string[] { "~/upload"});
             int width = 0, height = 0;
             HttpPostedFileBase httpPostedFileBase = new HttpPostedFileWrapper(File);
-            var item = ImageTools.SaveImage(httpPostedFileBase, savePath, out width, out height, filename, FileExt);
+            var item = ImageTools.SaveImage(httpPostedFileBase, savePath, ref width, ref height, filename, FileExt);
 
             if (item.Item1)
             {
