@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("site")]
+    public class ScreenTests
+    {
+        private const string Logo = "4f1c2a9e7b3d4e5f8a6b1c2d3e4f5a6b", Banner = "9a8b7c6d5e4f4a3b2c1d0e9f8a7b6c5d", Thumbnail = "1b2c3d4e5f6a4b7c8d9e0f1a2b3c4d5e";
+        private readonly SiteFixture mSite;
+
+        public ScreenTests(SiteFixture site)
+        {
+            mSite = site;
+        }
+
+        private static string Upload(string path)
+        {
+            return Path.Combine(SiteFixture.Dir, "upload", path);
+        }
+
+        private string Uploaded(int width, int height)
+        {
+            Dictionary<string, object> answer = mSite.Admin.Upload(Browser.Png(width, height), "a.png");
+            Assert.Equal(1, answer["State"]);
+            return (string)answer["Path"];
+        }
+
+        private List<Dictionary<string, object>> Images()
+        {
+            return ((IEnumerable)mSite.Admin.Api("imglist", "pageid", "1")["data"]).Cast<Dictionary<string, object>>().ToList();
+        }
+
+        private Dictionary<string, object> Slot(string guid)
+        {
+            return Images().FirstOrDefault(i => (string)i["GUID"] == guid);
+        }
+
+        [Fact]
+        public void UploadSavesImagesAndRefusesTheRest()
+        {
+            string path = Uploaded(40, 30);
+            DateTime now = DateTime.Now;
+            Assert.Matches("^" + now.ToString("yy") + "/" + now.Month + "/" + now.Day + "/[0-9a-f]{16}\\.png$", path);
+            Assert.True(File.Exists(Upload(path)));
+
+            Assert.Equal(-1, mSite.Admin.Upload(Browser.Png(4, 4), "a.txt")["State"]);
+            Assert.Equal(-2, mSite.Admin.Upload(new byte[3 * 1024 * 1024], "big.png")["State"]);
+            Assert.Equal(-3, mSite.Admin.Upload(Encoding.UTF8.GetBytes("not an image"), "fake.png")["State"]);
+            Assert.Equal(0, mSite.Admin.Upload(null, null)["State"]);
+            Assert.Equal(-401, new Browser().Upload(Browser.Png(4, 4), "a.png")["State"]);
+            Dictionary<string, object> editor = mSite.Admin.Upload(Browser.Png(4, 4), "a.png", "?editorid=content");
+            Assert.Equal("SUCCESS", editor["state"]);
+            Assert.StartsWith("../../upload/", (string)editor["url"]);
+        }
+
+        [Fact]
+        public void AddingToASlotCutsByItsStyle()
+        {
+            string upload = Uploaded(400, 200);
+            Assert.Equal(1, mSite.Admin.Api("addimg", "name", Banner, "upimage", upload, "desc", "banner")["State"]);
+            Assert.False(File.Exists(Upload(upload)));
+            Dictionary<string, object> banner = Slot(Banner);
+            Assert.Equal(new[] { 300, 100 }, TallaTor.ImageTools.GetImageWidthHeiht(Upload((string)banner["Path"])));
+
+            upload = Uploaded(400, 200);
+            Assert.Equal(1, mSite.Admin.Api("addimg", "name", Thumbnail, "upimage", upload)["State"]);
+            Assert.Equal(new[] { 120, 60 }, TallaTor.ImageTools.GetImageWidthHeiht(Upload((string)Slot(Thumbnail)["Path"])));
+
+            upload = Uploaded(50, 40);
+            Assert.Equal(1, mSite.Admin.Api("addimg", "name", Logo, "upimage", upload)["State"]);
+            Assert.Equal(upload, Slot(Logo)["Path"]);
+            Assert.True(File.Exists(Upload(upload)));
+
+            int count = Images().Count;
+            upload = Uploaded(400, 200);
+            Assert.Equal(1, mSite.Admin.Api("addimg", "name", Banner, "upimage", upload, "desc", "again")["State"]);
+            Assert.Equal(count, Images().Count);
+            Assert.NotEqual(banner["Path"], Slot(Banner)["Path"]);
+            Assert.Equal("again", Slot(Banner)["Desc"]);
+
+            Assert.Equal(0, mSite.Admin.Api("addimg", "name", "no-such-slot", "upimage", upload)["State"]);
+            Assert.Equal("请上传图片", mSite.Admin.Api("addimg", "name", Logo)["Msg"]);
+            Assert.StartsWith("图片文件不存在", (string)mSite.Admin.Api("addimg", "name", Logo, "upimage", "../App_Data/tallator.db")["Msg"]);
+        }
+
+        [Fact]
+        public void ImageListAndDelete()
+        {
+            mSite.Admin.Api("addimg", "name", Logo, "upimage", Uploaded(20, 20));
+            Dictionary<string, object> logo = Slot(Logo);
+            Assert.Contains("<img src=\"../../upload/" + logo["Path"] + "\"", mSite.Admin.Html("admin/images.aspx"));
+            Assert.Equal(1, mSite.Admin.Api("deleteimage", "id", logo["ID"].ToString())["State"]);
+            Assert.Null(Slot(Logo));
+        }
+
+        [Fact]
+        public void PagesOpenForAnAdminAndSendOthersToTheLogin()
+        {
+            foreach (string page in new[] { "default.aspx", "admin/users.aspx", "admin/images.aspx", "admin/settings.aspx" })
+            {
+                Assert.DoesNotContain("1.SQL", mSite.Admin.Html(page));
+                var response = new Browser().Get(page);
+                Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+                Assert.EndsWith("login.aspx", response.Headers.Location.ToString());
+            }
+            Assert.Contains("Banner", mSite.Admin.Html("admin/images.aspx"));
+        }
+    }
+}
