@@ -102,6 +102,14 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// The image slots of the site's App_Data/ImageObject.config.
+    /// </summary>
+    public static class Slots
+    {
+        public const string Logo = "4f1c2a9e7b3d4e5f8a6b1c2d3e4f5a6b", Banner = "9a8b7c6d5e4f4a3b2c1d0e9f8a7b6c5d", Thumbnail = "1b2c3d4e5f6a4b7c8d9e0f1a2b3c4d5e";
+    }
+
     [CollectionDefinition("site")]
     public class SiteCollection : ICollectionFixture<SiteFixture>
     {
