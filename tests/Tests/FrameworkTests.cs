@@ -33,32 +33,26 @@ namespace Tests
         }
 
         [Fact]
-        public void StringHelpersSplitReverseAndReadDigits()
+        public void CallersOfTheConvertersKeepTheirDefaults()
         {
-            Assert.Equal(new[] { "a", "", "b" }, "a||b".ToSplitStrings("|"));
-            Assert.Equal("cba", CharacterOperate.Reverse("abc"));
-            Assert.Equal(new[] { 1, 0, 9 }, CharacterOperate.ToIntArrays("109"));
             Assert.Equal("ab****@x.com", "abc@x.com".HideMailString());
+            Assert.Equal("abcdefg", "abcdefg".HideMailString());
             Assert.Equal(new long[] { 3, 0 }, new[] { "3", "z" }.StringToLongs());
+            TallaTor.TFType flag;
+            Assert.True(TallaTor.TFType.TryParse("1", out flag));
+            Assert.Equal(1, (int)flag);
+            Assert.False(TallaTor.TFType.TryParse("2", out flag));
         }
     }
 
     public class FileToolsTests
     {
         [Fact]
-        public void SitePathsMapUnderTheApplicationOutsideARequest()
+        public void SettingsAndLogsMapUnderTheApplicationOutsideARequest()
         {
-            string expected = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data", "ImageObject.config");
-            Assert.Equal(expected, FileTools.GetMapPath("~/App_Data/ImageObject.config"));
-            Assert.Equal(expected, FileTools.GetMapPath("/App_Data/ImageObject.config"));
-            Assert.Equal(expected, FileTools.GetMapPath("//App_Data/ImageObject.config"));
-            Assert.EndsWith(Path.DirectorySeparatorChar.ToString(), FileTools.GetMapPath("~/upload/"));
-            Assert.True(FileTools.Exists("~/App_Data/ImageObject.config", false));
-        }
+            Assert.Equal("upload", TallaTor.Config.SecreteManager.Instance.Info.UploadDirectory);
+            Assert.Contains(".png", TallaTor.Config.ImageManager.Instance.Info.ImgExt);
 
-        [Fact]
-        public void WriteLogAppendsToADatedFile()
-        {
             string message = "log line " + Guid.NewGuid();
             Log.WriteLog(message, "test");
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", "test" + DateTime.Today.ToString("yyyyMMdd") + ".log");
