@@ -22,9 +22,8 @@ namespace Tests
 
         private Dictionary<string, object> Store(string slot, string desc)
         {
-            string path = (string)mSite.Admin.Upload(Browser.Png(400, 200), "a.png")["Path"];
-            Assert.Equal(1, mSite.Admin.Api("addimg", "name", slot, "upimage", path, "desc", desc)["State"]);
-            return ((IEnumerable)mSite.Admin.Api("imglist")["data"]).Cast<Dictionary<string, object>>().First(i => (string)i["GUID"] == slot);
+            Assert.Equal(1, mSite.Admin.Api("addimg", "name", slot, "upimage", mSite.Uploaded(400, 200), "desc", desc)["State"]);
+            return mSite.Slot(slot);
         }
 
         private static long Views(object id)
@@ -93,7 +92,7 @@ namespace Tests
         [Fact]
         public void HtmlIsFiltered()
         {
-            string path = (string)mSite.Admin.Upload(Browser.Png(400, 300), "a.png")["Path"];
+            string path = mSite.Uploaded(400, 300);
             string html = "<p>ok <script>alert(1)</script><a href=\"http://evil.org/x\">bad</a> <a href=\"http://www.example.com/y\" target=\"_blank\" onclick=\"x()\">good</a>"
                 + " <span title='a&quot;b' onclick='x()'>t</span><img src=\"/upload/" + path + "\"></p>";
             string page = new Browser().Post("example/default.aspx", Browser.Form("html", html));

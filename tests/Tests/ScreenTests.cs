@@ -26,27 +26,10 @@ namespace Tests
             return Path.Combine(SiteFixture.Dir, "upload", path);
         }
 
-        private string Uploaded(int width, int height)
-        {
-            Dictionary<string, object> answer = mSite.Admin.Upload(Browser.Png(width, height), "a.png");
-            Assert.Equal(1, answer["State"]);
-            return (string)answer["Path"];
-        }
-
-        private List<Dictionary<string, object>> Images()
-        {
-            return ((IEnumerable)mSite.Admin.Api("imglist", "pageid", "1")["data"]).Cast<Dictionary<string, object>>().ToList();
-        }
-
-        private Dictionary<string, object> Slot(string guid)
-        {
-            return Images().FirstOrDefault(i => (string)i["GUID"] == guid);
-        }
-
         [Fact]
         public void UploadSavesImagesAndRefusesTheRest()
         {
-            string path = Uploaded(40, 30);
+            string path = mSite.Uploaded(40, 30);
             DateTime now = DateTime.Now;
             Assert.Matches("^" + now.ToString("yy") + "/" + now.Month + "/" + now.Day + "/[0-9a-f]{16}\\.png$", path);
             Assert.True(File.Exists(Upload(path)));
@@ -64,27 +47,27 @@ namespace Tests
         [Fact]
         public void AddingToASlotCutsByItsStyle()
         {
-            string upload = Uploaded(400, 200);
+            string upload = mSite.Uploaded(400, 200);
             Assert.Equal(1, mSite.Admin.Api("addimg", "name", Banner, "upimage", upload, "desc", "banner")["State"]);
             Assert.False(File.Exists(Upload(upload)));
-            Dictionary<string, object> banner = Slot(Banner);
+            Dictionary<string, object> banner = mSite.Slot(Banner);
             Assert.Equal(new[] { 300, 100 }, TallaTor.ImageTools.GetImageWidthHeiht(Upload((string)banner["Path"])));
 
-            upload = Uploaded(400, 200);
+            upload = mSite.Uploaded(400, 200);
             Assert.Equal(1, mSite.Admin.Api("addimg", "name", Thumbnail, "upimage", upload)["State"]);
-            Assert.Equal(new[] { 120, 60 }, TallaTor.ImageTools.GetImageWidthHeiht(Upload((string)Slot(Thumbnail)["Path"])));
+            Assert.Equal(new[] { 120, 60 }, TallaTor.ImageTools.GetImageWidthHeiht(Upload((string)mSite.Slot(Thumbnail)["Path"])));
 
-            upload = Uploaded(50, 40);
+            upload = mSite.Uploaded(50, 40);
             Assert.Equal(1, mSite.Admin.Api("addimg", "name", Logo, "upimage", upload)["State"]);
-            Assert.Equal(upload, Slot(Logo)["Path"]);
+            Assert.Equal(upload, mSite.Slot(Logo)["Path"]);
             Assert.True(File.Exists(Upload(upload)));
 
-            int count = Images().Count;
-            upload = Uploaded(400, 200);
+            int count = mSite.Images().Count;
+            upload = mSite.Uploaded(400, 200);
             Assert.Equal(1, mSite.Admin.Api("addimg", "name", Banner, "upimage", upload, "desc", "again")["State"]);
-            Assert.Equal(count, Images().Count);
-            Assert.NotEqual(banner["Path"], Slot(Banner)["Path"]);
-            Assert.Equal("again", Slot(Banner)["Desc"]);
+            Assert.Equal(count, mSite.Images().Count);
+            Assert.NotEqual(banner["Path"], mSite.Slot(Banner)["Path"]);
+            Assert.Equal("again", mSite.Slot(Banner)["Desc"]);
 
             Assert.Equal(0, mSite.Admin.Api("addimg", "name", "no-such-slot", "upimage", upload)["State"]);
             Assert.Equal("请上传图片", mSite.Admin.Api("addimg", "name", Logo)["Msg"]);
@@ -94,11 +77,11 @@ namespace Tests
         [Fact]
         public void ImageListAndDelete()
         {
-            mSite.Admin.Api("addimg", "name", Logo, "upimage", Uploaded(20, 20));
-            Dictionary<string, object> logo = Slot(Logo);
+            mSite.Admin.Api("addimg", "name", Logo, "upimage", mSite.Uploaded(20, 20));
+            Dictionary<string, object> logo = mSite.Slot(Logo);
             Assert.Contains("<img src=\"../../upload/" + logo["Path"] + "\"", mSite.Admin.Html("admin/images.aspx"));
             Assert.Equal(1, mSite.Admin.Api("deleteimage", "id", logo["ID"].ToString())["State"]);
-            Assert.Null(Slot(Logo));
+            Assert.Null(mSite.Slot(Logo));
         }
 
         [Fact]

@@ -100,6 +100,23 @@ namespace Tests
             SecondUpgrade = Admin.Api("updatesql");
             Admin.Login("admin", "admin888");
         }
+
+        public string Uploaded(int width, int height)
+        {
+            Dictionary<string, object> answer = Admin.Upload(Browser.Png(width, height), "a.png");
+            Assert.Equal(1, answer["State"]);
+            return (string)answer["Path"];
+        }
+
+        public List<Dictionary<string, object>> Images()
+        {
+            return ((System.Collections.IEnumerable)Admin.Api("imglist", "pageid", "1")["data"]).Cast<Dictionary<string, object>>().ToList();
+        }
+
+        public Dictionary<string, object> Slot(string guid)
+        {
+            return Images().FirstOrDefault(i => (string)i["GUID"] == guid);
+        }
     }
 
     /// <summary>
