@@ -33,7 +33,7 @@ start_site() {
     PIDS="$PIDS $!"
     trap stop_site EXIT
     for _ in $(seq 1 120); do
-        curl -s -o /dev/null -m 60 "http://127.0.0.1:$PORT/login.aspx" && return 0
+        curl -sf -o /dev/null -m 60 "http://127.0.0.1:$PORT/login.aspx" && return 0
         sleep 1
     done
     echo "the site did not answer; see $RUN/*.log" >&2

@@ -93,6 +93,10 @@ namespace TallaTor
             {
                 int ID = ConverterObjcet.ToInt(loginId, 0);
                 var info = Business.GetAdminUserInfo(ID);
+                if (info == null)
+                {
+                    return null;
+                }
                 string temp = info.ID + info.UserName + info.PassWord + info.Code + HttpHandler.GetIP();
                 string md5 = Cryptography.ToMD5(temp);
                 if (md5 == key)

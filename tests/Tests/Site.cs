@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -8,6 +9,12 @@ using System.Net;
 using System.Net.Http;
 using System.Web.Script.Serialization;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+// The settings singletons (SecreteManager.Instance …) are shared by the in-process test classes: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestFramework("Tests.ReadConfigFirst", "Tests")]
 
 namespace Tests
 {
@@ -125,6 +132,18 @@ namespace Tests
     public static class Slots
     {
         public const string Logo = "4f1c2a9e7b3d4e5f8a6b1c2d3e4f5a6b", Banner = "9a8b7c6d5e4f4a3b2c1d0e9f8a7b6c5d", Thumbnail = "1b2c3d4e5f6a4b7c8d9e0f1a2b3c4d5e";
+    }
+
+    /// <summary>
+    /// Under Mono, the first HttpUtility call (HttpSTO, the HTML filter) switches the process to the web configuration,
+    /// which does not read Tests.dll.config: the data providers it registers are read before any test runs.
+    /// </summary>
+    public class ReadConfigFirst : XunitTestFramework
+    {
+        public ReadConfigFirst(IMessageSink messageSink) : base(messageSink)
+        {
+            DbProviderFactories.GetFactoryClasses();
+        }
     }
 
     [CollectionDefinition("site")]

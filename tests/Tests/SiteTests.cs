@@ -80,6 +80,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ADeletedAccountCountsAsLoggedOut()
+        {
+            Assert.Equal(1, State(mSite.Admin.Api("add", "userName", "goneuser", "passWrod", "pw123456", "nickName", "Gone", "status", "1")));
+            Browser browser = new Browser();
+            Assert.Equal(1, State(browser.Login("goneuser", "pw123456")));
+            Assert.Equal(1, State(mSite.Admin.Api("delete", "id", FindUser("goneuser")["root"].ToString())));
+            Assert.Equal(-401, State(browser.Api("list")));
+            Assert.EndsWith("login.aspx", browser.Get("default.aspx").Headers.Location.ToString());
+        }
+
+        [Fact]
         public void ActionsNeedALoginAndAKnownController()
         {
             Browser browser = new Browser();
