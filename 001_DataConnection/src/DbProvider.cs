@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 
 
 namespace DataConnection
@@ -49,7 +50,7 @@ namespace DataConnection
         /// <summary>
         /// ado.net中 DbProviderFactory 的链接池
         /// </summary>
-        private static Dictionary<string, DbProviderFactory> DbProviderFactorys = new Dictionary<string, DbProviderFactory>();
+        private static ConcurrentDictionary<string, DbProviderFactory> DbProviderFactorys = new ConcurrentDictionary<string, DbProviderFactory>();
 
         /// <summary>
         /// 构造 
@@ -100,14 +101,14 @@ namespace DataConnection
         public static void AddDbProvider(DbProviderFactory factory, string name)
         {
             // Checked again under the lock so two threads adding the same name do not both call
-            // Add; reads elsewhere take no lock.
+            // Add; the concurrent table lets reads elsewhere take no lock.
             if (!DbProviderFactorys.ContainsKey(name))
             {
                 lock (lockOjbect)
                 {
                     if (!DbProviderFactorys.ContainsKey(name))
                     {
-                        DbProviderFactorys.Add(name, factory);
+                        DbProviderFactorys.TryAdd(name, factory);
                     }
                 }        
             }

@@ -13,7 +13,7 @@ namespace System.Framework
 		public TValue this[TKey key]
 		{
 			get { return TDicts[key]; }
-			set { TDicts[key] = value; }
+			set { lock (lockobject) TDicts[key] = value; }
 		}
 		#endregion
 
@@ -43,7 +43,7 @@ namespace System.Framework
 					if (isTrue) System.Threading.Monitor.Exit(lockobject);
 				}
 			}
-			else TDicts[key] = value;
+			else lock (lockobject) TDicts[key] = value;
 		}
 
 

@@ -44,9 +44,10 @@ namespace System.Framework
 
                 string logName = logPath + "//" + fileName + DateTime.Today.ToString("yyyyMMdd") + ".log";
                 string time = DateTime.Now.ToLongTimeString();
-                TextWriter tw = File.AppendText(logName);
-                tw.WriteLine(time + ": " + sMessage);
-                tw.Close();
+                using (TextWriter tw = File.AppendText(logName))
+                {
+                    tw.WriteLine(time + ": " + sMessage);
+                }
             }
             catch (Exception ex)
             {
@@ -117,7 +118,7 @@ namespace System.Framework
         /// <param name="list"></param>
         public static void WriteFormat(this Exception ex, string msg, params object[] list)
         {
-            Log.WriteFormat(msg + " ; " + ex.Message, list);
+            Log.WriteFormat(msg + " ; " + ex.Message.Replace("{", "{{").Replace("}", "}}"), list);
         }
         /// <summary>
         /// 写log 。ex.Message,ex.Source+"\r"+ex.StackTrace+"\r"+ex.HelpLink;

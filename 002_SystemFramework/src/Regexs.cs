@@ -24,7 +24,7 @@ namespace System.Framework
         /// <summary>
         /// 字母、数字与点
         /// </summary>
-        public const string LetterAndDecimal = @"^[a-zA-Z0-9|.]+$";
+        public const string LetterAndDecimal = @"^[a-zA-Z0-9.]+$";
         /// <summary>
         /// 0或1
         /// </summary>
@@ -44,7 +44,7 @@ namespace System.Framework
         /// <summary>
         /// 邮箱
         /// </summary>
-        public const string EMail = @"^[\w.-]+\@[0-9a-zA-z-]+\.[comntcrgeifsbiv.]+$";
+        public const string EMail = @"^[\w.-]+\@[0-9a-zA-Z-]+\.[comntcrgeifsbiv.]+$";
         /// <summary>
         /// 电话
         /// </summary>
@@ -60,7 +60,7 @@ namespace System.Framework
         /// <summary>
         /// 密码验证
         /// </summary>
-        public const string PassWord = @"(.+){6,30}";
+        public const string PassWord = @"^.{6,30}$";
         /// <summary>
         /// 电话或手机
         /// </summary>

@@ -98,7 +98,7 @@ namespace System.Framework
 
 			if (startIndex > 0 && startIndex > str.Length) return "";
 
-			return str.Substring(startIndex, length);
+			return str.Substring(startIndex, Math.Min(length, str.Length - startIndex));
 		}
 
 		/// <summary>
@@ -170,7 +170,7 @@ namespace System.Framework
 				{
 					return array[0].Substring(0, 2) + "****" + array[0].Substring(array[0].Length - 2, 2) + "@" + array[1];
 				}
-				return array[0].Substring(0, 2) + "****@" + array[1];
+				return array[0].CutString(2) + "****@" + array[1];
 			}
 			return str;
 		}

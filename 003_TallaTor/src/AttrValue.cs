@@ -29,7 +29,7 @@ namespace TallaTor
             foreach (System.ComponentModel.PropertyDescriptor descriptor in props)
             {
                 object value = descriptor.GetValue(values);
-                Add(descriptor.Name.ToLower(), value.ToString());
+                Add(descriptor.Name.ToLower(), value.ToNullString());
             }
 
         }

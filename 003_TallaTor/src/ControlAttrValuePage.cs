@@ -88,7 +88,7 @@ namespace TallaTor
         /// <summary>
         /// 这个属性为多个属性值
         /// </summary>
-        private Dictionary<string, object> _dictionaryAttr;
+        private Dictionary<string, object> _dictionaryAttr = new Dictionary<string, object>();
 
         /// <summary>
         /// 添加属性

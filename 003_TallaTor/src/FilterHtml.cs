@@ -193,7 +193,7 @@ namespace TallaTor
         {
             if (domains.IsNull())
             {
-                return true;
+                return GetUrlDomain(url) != null;
             }
 
             string domain = GetUrlDomain(url);
@@ -213,7 +213,7 @@ namespace TallaTor
         {
             try
             {
-                url = url.ToLower();
+                url = HttpUtility.HtmlDecode(url).ToLower();
                 if (url.StartsWith("http://") || url.StartsWith("https://"))
                 {
                     Uri u = new Uri(url);
@@ -238,6 +238,10 @@ namespace TallaTor
 
                     return domain;
                 }
+                else if (Regexs.IsMatch(url, @"^[^/?#]*:|^[\x00-\x20]*[/\\]{2}", false))//其他协议或 //域名 的地址
+                {
+                    return null;
+                }
                 else//图片要本地化
                 {
                     return string.Empty;
@@ -261,7 +265,7 @@ namespace TallaTor
                 return;
             }
 
-            if (this._CutImageCount > SysManager.Instance.Info.ExtractTopicCount)
+            if (this._CutImageCount >= SysManager.Instance.Info.ExtractTopicCount)
             {
                 return;
             }

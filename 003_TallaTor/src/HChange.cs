@@ -106,7 +106,7 @@ namespace TallaTor
         {
             string formatter = "yyyy-MM-dd";
 
-            if (dt.Hour > 0)
+            if (dt.Hour > 0 || dt.Minute > 0)
             {
                 formatter += " HH";
             }

@@ -110,8 +110,9 @@ namespace TallaTor
             }
             catch
             {
-                // Any failure while measuring is reported as an invalid image, even though the
-                // file may already be on disk.
+                // Any failure while measuring is reported as an invalid image, and the saved
+                // file is deleted.
+                FileTools.Delete(path, true);
                 return Tuple.Create(false, "不是一张有效的图片");
             }
         }
@@ -579,6 +580,7 @@ namespace TallaTor
                 Dispose(graphics);
                 Dispose(brush);
                 Dispose(pen);
+                Dispose(font);
             }
         }
 

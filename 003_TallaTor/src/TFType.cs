@@ -20,7 +20,7 @@ namespace TallaTor
         public static bool TryParse(string value, out TFType t)
         {
             t = new TFType();
-            int n = ConverterObjcet.ToInt(value, 0);
+            int n = ConverterObjcet.ToInt(value, -1);
             if (n == 0 || n == 1)
             {
                 t.Value = n;

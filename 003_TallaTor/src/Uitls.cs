@@ -299,9 +299,12 @@ namespace TallaTor
                 }
 
                 //首页及省略号
-                if (first > 2)
+                if (first > 1)
                 {
                     html.AppendFormat("<a href=\"{0}\" data-id=\"{1}\">{1}</a>", queryString + 1, 1);
+                }
+                if (first > 2)
+                {
                     html.AppendFormat("<a href=\"javascript:;\">…</a>");
                 }
                 for (int i = first; i <= last; i++)
@@ -316,9 +319,12 @@ namespace TallaTor
                     }
                 }
                 //省略号及尾页
-                if (last < pageCount - 2)
+                if (last < pageCount - 1)
                 {
                     html.AppendFormat("<a href=\"javascript:;\">…</a>");
+                }
+                if (last < pageCount)
+                {
                     html.AppendFormat("<a href=\"{0}\" data-id=\"{1}\">{1}</a>", queryString + pageCount, pageCount);
                 }
             }

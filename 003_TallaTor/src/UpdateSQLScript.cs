@@ -72,6 +72,7 @@ namespace TallaTor
             string fileName = first.Item2;
             if (!File.Exists(fileName))
             {
+                HttpContext.Current.Session.Remove("UpdateSQLFile");//列表已过期，下次重新读取
                 error = "无法找到更新文件" + first.Item1 + ".sql";
                 return 0;
             }

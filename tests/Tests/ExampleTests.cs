@@ -93,11 +93,13 @@ namespace Tests
         public void HtmlIsFiltered()
         {
             string path = mSite.Uploaded(400, 300);
-            string html = "<p>ok <script>alert(1)</script><a href=\"http://evil.org/x\">bad</a> <a href=\"http://www.example.com/y\" target=\"_blank\" onclick=\"x()\">good</a>"
+            string html = "<p>ok <script>alert(1)</script><a href=\"http://evil.org/x\">bad</a><a href=\"javascript:alert(1)\">js</a><img src=\"//evil.org/i.png\"> <a href=\"http://www.example.com/y\" target=\"_blank\" onclick=\"x()\">good</a>"
                 + " <span title='a&quot;b' onclick='x()'>t</span><img src=\"/upload/" + path + "\"></p>";
             string page = new Browser().Post("example/default.aspx", Browser.Form("html", html));
             Assert.Contains("&lt;script&gt;alert(1)&lt;/script&gt;", page);
             Assert.Contains("&lt;a href=&quot;http://evil.org/x&quot;&gt;bad&lt;/a&gt;", page);
+            Assert.Contains("&lt;a href=&quot;javascript:alert(1)&quot;&gt;js&lt;/a&gt;", page);
+            Assert.Contains("&lt;img src=&quot;//evil.org/i.png&quot;&gt;", page);
             Assert.Contains("<a href=\"http://www.example.com/y\" target=\"_blank\">good</a>", page);
             Assert.Contains("<span title=\"a&quot;b\">t</span>", page);
             Assert.Contains("<span id=\"imageCount\">1</span>", page);
@@ -116,6 +118,31 @@ namespace Tests
             Assert.Equal(-500, failed["State"]);
             Assert.Equal("failed on purpose", failed["Msg"]);
             Assert.Equal(-500, Browser.Json(browser.Post("example/handler.ashx?action=echo", Browser.Form()))["State"]);
+        }
+    }
+
+    public class PageFrameworkTests
+    {
+        [Fact]
+        public void ControlsWithoutAttributesTakeTextVisibilityAndClasses()
+        {
+            TallaTor.ControlAttrValuePage child = new TallaTor.ControlAttrValuePage("list").GetChindIndexControl(2);
+            child.SetText("t");
+            child.SetVisible(false);
+            child.SetAttr("Title", "x");
+            child.AddClassName("c");
+            Assert.Equal("t", child.GetText());
+            Assert.False(child.GetVisible());
+            Assert.Equal("title=\"x\" class=\"c\"", child.ToString());
+        }
+
+        [Fact]
+        public void NewInfoTakesPageValuesAndNullPropertiesGiveEmptyAttributes()
+        {
+            TallaTor.Entity.BInfo info = new TallaTor.Entity.BInfo();
+            info.SetPageValue("a", 3);
+            Assert.Equal(3, info.GetPageValue("a", 0));
+            Assert.Equal("id=\"x\" title=\"\"", new TallaTor.AttrValue(new { id = "x", title = (string)null }).ToString());
         }
     }
 }

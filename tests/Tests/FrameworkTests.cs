@@ -43,6 +43,13 @@ namespace Tests
             Assert.Equal(1, (int)flag);
             Assert.False(TallaTor.TFType.TryParse("2", out flag));
         }
+
+        [Fact]
+        public void CutsStayInsideTheString()
+        {
+            Assert.Equal("890", "1234567890".CutString(5, 7));
+            Assert.Equal("345", "1234567890".CutString(3, 2));
+        }
     }
 
     public class FileToolsTests
@@ -150,6 +157,7 @@ namespace Tests
             Assert.NotEqual(text, des);
             Assert.Equal(text, des.DES3Decrype(Key));
             Assert.Equal(text, text.DES3EncryptPostfix(Key).DES3DecrypePostfix(Key));
+            Assert.Equal("a$b", "a$b".DES3EncryptPostfix(Key).DES3DecrypePostfix(Key));
             string aes = text.AESEncrypt(Key);
             Assert.Equal(text, aes.AESDecrypt(Key));
             string xor = Cryptography.encodeXor(text, "k3y");
@@ -163,6 +171,16 @@ namespace Tests
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", "abc".ToMD5());
             Assert.Equal("error", "not base64!".AESDecrypt(Key));
             Assert.Equal("", Convert.ToBase64String(new byte[16]).DES3Decrype(Key));
+        }
+    }
+
+    public class HttpHandlerTests
+    {
+        [Fact]
+        public void AllowedTagsCarryingScriptAreEncoded()
+        {
+            string html = "<p onclick=\"x()\">a</p><a href=\"javascript:x()\">b</a><b title=\"t\">c</b><script>d</script>".FilterDangerousHtml();
+            Assert.Equal("&lt;p onclick=&quot;x()&quot;&gt;a</p>&lt;a href=&quot;javascript:x()&quot;&gt;b</a><b title=\"t\">c</b>&lt;script&gt;d&lt;/script&gt;", html);
         }
     }
 

@@ -49,6 +49,7 @@ namespace Tests
             Dictionary<string, object> missing = other.Api("updatesql");
             Assert.Equal(1, State(missing));
             Assert.Equal("无法找到更新文件2.sql", Msg(missing));
+            Assert.Equal(2, State(other.Api("updatesql")));
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace DataConnection.Config
                 string tpye = null, invariantName = null;
                 foreach (XmlNode node in list[0].ChildNodes)
                 {
+                    if (node.NodeType != XmlNodeType.Element) continue;
                     tpye = node.Attributes["type"].Value;
                     invariantName = node.Attributes["invariantName"].Value;
                     if (bllNames.ContainsKey(tpye))
@@ -38,7 +39,7 @@ namespace DataConnection.Config
         }
 
         /// <summary>
-        /// Builds one DBHelper per child of the first dbconn element; the first name wins on
+        /// Builds one DBHelper per child element of the first dbconn element; the first name wins on
         /// duplicates, and the last entry with default="true" (any case) becomes the default.
         /// </summary>
         public DBHelper DBHelpers(Dictionary<string, DBHelper> dbhelpers)
@@ -51,6 +52,7 @@ namespace DataConnection.Config
                 DBHelper dbhelper = null;
                 foreach (XmlNode node in list[0].ChildNodes)
                 {
+                    if (node.NodeType != XmlNodeType.Element) continue;
                     name = node.Attributes["name"].Value;
                     type = node.Attributes["type"].Value;
                     // Each entry gets its own DBHelper, so entries never share a connection
@@ -104,6 +106,7 @@ namespace DataConnection.Config
                 string dbconnection = null;
                 foreach (XmlNode node in list[0].ChildNodes)
                 {
+                    if (node.NodeType != XmlNodeType.Element) continue;
                     className = node.Attributes["classname"].Value;
                     dbconnection = node.Attributes["dbconnection"].Value;
                     if (!bllDbHelpers.ContainsKey(className))

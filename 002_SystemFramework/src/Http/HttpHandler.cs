@@ -269,7 +269,7 @@ namespace System.Framework.Http
         }
         public static float GetFloat(this string strName, float defValue = 0)
         {
-            return GetString(strName, true).ToFloat(defValue);
+            return GetString(strName, false).ToFloat(defValue);
         }
         #endregion
 
@@ -406,7 +406,7 @@ namespace System.Framework.Http
         public static string UnicodeToGB(this string text)
         {
             string str = "";
-            MatchCollection matches = Regex.Matches(text, @"\\u([\w]{2})([\w]{2})", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            MatchCollection matches = Regex.Matches(text, @"\\u([0-9a-f]{2})([0-9a-f]{2})", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             byte[] Buffer = new byte[2];
             foreach (Match match in matches)
             {
@@ -513,7 +513,7 @@ namespace System.Framework.Http
             foreach (Match m in ms)
             {
                 if (Array.IndexOf(SafesTag, m.Groups[2].ToString().ToLower())
-                    == -1)
+                    == -1 || m.Value.ToHtmlDecode().VaildTagDangerous())
                 {
                     html = html.Replace(m.Value, m.Value.ToHtmlEncode());
                 }

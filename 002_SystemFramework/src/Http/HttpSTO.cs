@@ -31,7 +31,7 @@ namespace System.Framework.Http
             string msg = "";
             switch (method)
             {
-                case HttpMethod.Get: msg = HClient.GetSend(url, false); break;
+                case HttpMethod.Get: msg = HClient.GetSend(url, Https); break;
                 case HttpMethod.Post: msg = HClient.PostSend(url, Https); break;
                 default: msg = HClient.PostSend(url, Https); break;
             }

@@ -87,7 +87,8 @@ namespace System.Framework.Http
             var headers = System.Text.Encoding.UTF8.GetBytes(string.Format(headerStream, name, fileName));
             AddRanges(headers);
             byte[] bytes = new byte[content.Length];
-            content.Read(bytes, 0, bytes.Length);
+            int read = 0, n;
+            while (read < bytes.Length && (n = content.Read(bytes, read, bytes.Length - read)) > 0) read += n;
             content.Seek(0, System.IO.SeekOrigin.Begin);
             AddRanges(bytes);
             AddRanges(comparts);

@@ -146,7 +146,7 @@ namespace System.Framework.Security
         public static string UnicodeToGB(this string text)
         {
             //匹配由//u开头的16进制数字
-            MatchCollection matches = Regex.Matches(text, @"\\u([\w]{2})([\w]{2})",
+            MatchCollection matches = Regex.Matches(text, @"\\u([0-9a-f]{2})([0-9a-f]{2})",
                 RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
             byte[] bytes = new byte[2];
@@ -218,7 +218,8 @@ namespace System.Framework.Security
 		/// <returns></returns>
         public static string DES3DecrypePostfix(this string str, string baseKey,string postfix ="$")
         {
-            return DES3Decrype(str, baseKey).ToSplitStrings(postfix)[0];
+            string value = DES3Decrype(str, baseKey);
+            return value.EndsWith(postfix) ? value.Substring(0, value.Length - postfix.Length) : value;
 		}
 
         /// <summary>
@@ -244,7 +245,8 @@ namespace System.Framework.Security
 
                 CryptoStream cst = new CryptoStream(ms, des.CreateDecryptor(key, IV), CryptoStreamMode.Read);
                 byte[] bit = new byte[byEnc.Length];
-                int length = cst.Read(bit, 0, bit.Length);
+                int length = 0, read;
+                while ((read = cst.Read(bit, length, bit.Length - length)) > 0) length += read;
                 ms.Close();
                 cst.Dispose();
                 return System.Text.Encoding.UTF8.GetString(bit, 0, length);
@@ -296,7 +298,8 @@ namespace System.Framework.Security
                 byte[] byte2 = new byte[inputByteArray.Length];
                 MemoryStream ms = new MemoryStream(inputByteArray);
                 CryptoStream cs = new CryptoStream(ms, rijndael.CreateDecryptor(), CryptoStreamMode.Read);
-                int length = cs.Read(byte2, 0, byte2.Length);
+                int length = 0, read;
+                while ((read = cs.Read(byte2, length, byte2.Length - length)) > 0) length += read;
                 cs.Close();
                 ms.Close();
                 return Encoding.UTF8.GetString(byte2, 0, length);

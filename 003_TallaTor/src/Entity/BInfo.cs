@@ -43,7 +43,7 @@ namespace TallaTor.Entity
         /// <param name="value"></param>
         public void AddPageValue<T>(string key, T value)
         {
-            PProperty[key] = value;
+            GetProperty()[key] = value;
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace TallaTor.Entity
         /// <param name="value"></param>
         public void SetPageValue<T>(string key, T value)
         {
-            PProperty[key] = value;
+            GetProperty()[key] = value;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace TallaTor.Entity
         /// <returns></returns>
         public object GetPageValueObject(string key)
         {
-            if (PProperty.ContainsKey(key))
+            if (GetProperty().ContainsKey(key))
             {
                 return PProperty[key];
             }
@@ -81,7 +81,7 @@ namespace TallaTor.Entity
         /// <returns></returns>
         public T GetPageValue<T>(string key, T defvaule)
         {
-            if (PProperty.ContainsKey(key))
+            if (GetProperty().ContainsKey(key))
             {
                 object oValue = PProperty[key];
                 if (oValue is T)
@@ -96,7 +96,7 @@ namespace TallaTor.Entity
         public T GetPageValue<T>(string key, out bool success)
         {
             success = false;
-            if (PProperty.ContainsKey(key))
+            if (GetProperty().ContainsKey(key))
             {
                 object oValue = PProperty[key];
                 if (oValue is T)
@@ -118,7 +118,7 @@ namespace TallaTor.Entity
         /// <returns></returns>
         public string GetPageValue(string key)
         {
-            if (PProperty.ContainsKey(key))
+            if (GetProperty().ContainsKey(key))
             {
                 return PProperty[key].ToNullString();
             }

@@ -20,6 +20,7 @@ namespace TallaTor.Pages
 
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             SiteName = SysManager.Instance.Info.SiteTitle;
             if (HttpHandler.GetString("option", true) == "logout")
             {

@@ -521,13 +521,12 @@ namespace TallaTor.Pages
         }
 
         /// <summary>
-        /// PControlValues is created only by SetControl; calling this before any SetControl throws
-        /// NullReferenceException.
+        /// PControlValues is created only by SetControl; before any SetControl there is no control.
         /// </summary>
         private ControlAttrValuePage GetControl(string id, int index = -1)
         {
             ControlAttrValuePage cav = null;
-            if (this.PControlValues.ContainsKey(id))
+            if (this.PControlValues != null && this.PControlValues.ContainsKey(id))
             {
                 cav = this.PControlValues[id];
             }
