@@ -15,15 +15,15 @@ start_site() {
     RUN=$1 PORT=$2
     local site=$RUN/site fastcgi_port=$((PORT + 1000)) display=:$((PORT % 1000 + 100))
     mkdir -p "$site/bin" "$site/App_Data" "$RUN/tmp"
-    tar -C 003_TallaTor/web --exclude=./App_Data -cf - . | tar -C "$site" -xf -
-    cp -rn 003_TallaTor/web/App_Data/. "$site/App_Data/"
-    cp 003_TallaTor/bin/Debug/net48/*.dll stubs/SqlServerStandIn/bin/Debug/net48/SqlServerStandIn.exe "$site/bin/"
+    tar -C TallaTor/web --exclude=./App_Data -cf - . | tar -C "$site" -xf -
+    cp -rn TallaTor/web/App_Data/. "$site/App_Data/"
+    cp TallaTor/bin/Debug/net48/*.dll stubs/SqlServerStandIn/bin/Debug/net48/SqlServerStandIn.exe "$site/bin/"
     cp node_modules/jquery/dist/jquery.js "$site/contents/scripts/jquery.js"
     if [ ! -f "$site/App_Data/tallator.db" ]; then
         mono "$site/bin/SqlServerStandIn.exe" "Data Source=$site/App_Data/tallator.db" "$site/App_Data/install.sql"
     fi
     sed -e "s#@RUN@#$RUN#g" -e "s#@SITE@#$site#g" -e "s#@PORT@#$PORT#g" -e "s#@FASTCGI_PORT@#$fastcgi_port#g" \
-        003_TallaTor/nginx.conf > "$RUN/nginx.conf"
+        TallaTor/nginx.conf > "$RUN/nginx.conf"
     Xvfb "$display" -screen 0 1024x768x24 -nolisten tcp >"$RUN/xvfb.log" 2>&1 &
     PIDS="$!"
     export DISPLAY=$display
