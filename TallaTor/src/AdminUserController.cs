@@ -14,8 +14,7 @@ namespace TallaTor
 
         public override object Exec(string action)
         {
-            string str;
-            switch ((str = action))
+            switch (action)
             {
                 case "add":
                     return this.Add();
@@ -50,11 +49,11 @@ namespace TallaTor
         {
             AdminUserInfo info = new AdminUserInfo();
             info.ID = HttpHandler.PostInt("id", 0);
-            info.UserName = (HttpHandler.ToHtmlDecode(HttpHandler.PostString("userName", false)));
-            info.PassWord = (HttpHandler.ToHtmlDecode(HttpHandler.PostString("passWrod", false)));
+            info.UserName = HttpHandler.ToHtmlDecode(HttpHandler.PostString("userName", false));
+            info.PassWord = HttpHandler.ToHtmlDecode(HttpHandler.PostString("passWrod", false));
             info.EMail = HttpHandler.PostString("email", false);
-            info.NickName = (HttpHandler.ToHtmlDecode(HttpHandler.PostString("nickName", false)));
-            info.Sex = (HttpHandler.PostInt("sex", -1));
+            info.NickName = HttpHandler.ToHtmlDecode(HttpHandler.PostString("nickName", false));
+            info.Sex = HttpHandler.PostInt("sex", -1);
             info.Status = HttpHandler.PostInt("status", 0);
             if (mustPassWord && string.IsNullOrWhiteSpace(info.UserName))
             {
@@ -101,11 +100,11 @@ namespace TallaTor
 
         public object List()
         {
-            int num = HttpHandler.PostInt("pageid", 1);
+            int pageID = HttpHandler.PostInt("pageid", 1);
             int pageCount = 0;
-            List<AdminUserInfo> list = Business.GetAdminUserList(num, ref pageCount);
+            List<AdminUserInfo> list = Business.GetAdminUserList(pageID, ref pageCount);
             DateTime minTime = new DateTime(2019, 1, 1);
-            IEnumerable<object> obj2 = from n in list
+            IEnumerable<object> rows = from n in list
                                        select new
                                        {
                                            root = n.ID,
@@ -119,7 +118,7 @@ namespace TallaTor
                                            ip = n.LoginIp,
                                            addTime = n.AddTime.ToString("yyyy/MM/dd")
                                        };
-            return this.RJsonT(obj2, pageCount);
+            return this.RJsonT(rows, pageCount);
         }
 
         public object Edit()
@@ -133,7 +132,7 @@ namespace TallaTor
 
             if (!string.IsNullOrWhiteSpace(info.PassWord))
             {
-                info.PassWord = (HChange.GetUserPassWord(info.UserName, info.PassWord));
+                info.PassWord = HChange.GetUserPassWord(info.UserName, info.PassWord);
             }
             if (Business.EditAdminUser(info))
             {
@@ -144,13 +143,13 @@ namespace TallaTor
 
         public object Status()
         {
-            string text = HttpHandler.PostString("id", false);
-            if (!Regexs.IsMatch(text, @"^\d[0-9,]*\d$|^\d$",false))
+            string ids = HttpHandler.PostString("id", false);
+            if (!Regexs.IsMatch(ids, Regexs.IDS, false))
             {
                 return null;
             }
-            int num = HttpHandler.PostInt("value", 0);
-            if (Business.UpdateAdminUserStatus(text, num))
+            int value = HttpHandler.PostInt("value", 0);
+            if (Business.UpdateAdminUserStatus(ids, value))
             {
                 return this.RJson(1);
             }
@@ -159,12 +158,12 @@ namespace TallaTor
 
         public object Delete()
         {
-            string text = HttpHandler.PostString("id", false);
-            if (!Regexs.IsMatch(text, @"^\d[0-9,]*\d$|^\d$",false))
+            string ids = HttpHandler.PostString("id", false);
+            if (!Regexs.IsMatch(ids, Regexs.IDS, false))
             {
                 return null;
             }
-            if (Business.DeleteAdminUser(text))
+            if (Business.DeleteAdminUser(ids))
             {
                 return this.RJson(1);
             }
@@ -180,7 +179,7 @@ namespace TallaTor
             {
                 return this.RJson("用户名或密码不能为空！");
             }
-            passWord = (HChange.GetUserPassWord(userName, passWord));
+            passWord = HChange.GetUserPassWord(userName, passWord);
             int status = 0;
             AdminUserInfo info = Business.Login(userName, passWord, guid, ref status);
             if (info == null)
@@ -192,18 +191,17 @@ namespace TallaTor
                 return this.RJson("用户名或密码不正确");
             }
             guid = guid.Replace("-", "");
-            string s = System.Framework.Security.Cryptography.ToMD5(info.ID.ToString() + info.UserName + info.PassWord + guid + HttpHandler.GetIP());
-            HttpHandler.WriteCookie("_CALRINIA_", "KEY", s, 0, "");
+            string key = System.Framework.Security.Cryptography.ToMD5(info.ID.ToString() + info.UserName + info.PassWord + guid + HttpHandler.GetIP());
+            HttpHandler.WriteCookie("_CALRINIA_", "KEY", key, 0, "");
             HttpHandler.WriteCookie("_CALRINIA_", "UID", info.ID.ToString(), 0, "");
-            HttpHandler.WriteCookie("_CALRINIA_", "_User_HEAD", info.Sex.ToString(), 0x7fffffff, "");
+            HttpHandler.WriteCookie("_CALRINIA_", "_User_HEAD", info.Sex.ToString(), int.MaxValue, "");
             return this.RJson(1);
         }
 
 
         public override bool IsAdmin(string action)
         {
-            string str;
-            if (((str = action) != null) && ((str == "login") || (str == "updatesql")))
+            if (action == "login" || action == "updatesql")
             {
                 return false;
             }
@@ -223,7 +221,7 @@ namespace TallaTor
             SysManager.Instance.Info.Description = HttpHandler.ToHtmlDecode(HttpHandler.PostString("Description", false));
             SysManager.Instance.Info.Url = HttpHandler.ToHtmlDecode(HttpHandler.PostString("Url", false));
             SysManager.Instance.Info.Domain = HttpHandler.ToHtmlDecode(HttpHandler.PostString("Domain", false));
-            SysManager.Instance.Info.ExtractTopicCount = (HttpHandler.PostInt("ExtractTopicCount", 4));
+            SysManager.Instance.Info.ExtractTopicCount = HttpHandler.PostInt("ExtractTopicCount", 4);
             SysManager.Instance.Info.AllowImageSrcDomain = HttpHandler.ToHtmlDecode(HttpHandler.PostString("AllowImageSrcDomain", false));
             SysManager.Instance.Info.AllowHrefDomain = HttpHandler.ToHtmlDecode(HttpHandler.PostString("AllowHrefDomain", false));
             SysManager.Instance.Info.AllowEmbedDomain = HttpHandler.ToHtmlDecode(HttpHandler.PostString("AllowEmbedDomain", false));
@@ -234,32 +232,32 @@ namespace TallaTor
 
         public object UpdateSQL()
         {
-            string str = string.Empty;
-            long num = UpdateSQLScript.UpdateSQL(ref str);
-            if (num == long.MaxValue)
+            string error = string.Empty;
+            long ver = UpdateSQLScript.UpdateSQL(ref error);
+            if (ver == long.MaxValue)
             {
                 return this.RJson(2);
             }
-            if (num > 0L)
+            if (ver > 0L)
             {
-                return this.RJson(3, num.ToString());
+                return this.RJson(3, ver.ToString());
             }
-            return this.RJson(1, str);
+            return this.RJson(1, error);
         }
 
         public object ImgList()
         {
-            int num = HttpHandler.PostInt("pageid", 1);
+            int pageID = HttpHandler.PostInt("pageid", 1);
             int pageCount = 0;
-            List<ImageInfo> list = Business.GetImagesList(num, ref pageCount);
+            List<ImageInfo> list = Business.GetImagesList(pageID, ref pageCount);
             return this.RJsonT(list, pageCount);
         }
 
         public object AddImg()
         {
-            string value = HttpHandler.PostString("name", false);
-            Dictionary<string, ImageObjectInfo> mAPCache = ImageObject.GetMAPCache();
-            if (!mAPCache.ContainsKey(value))
+            string name = HttpHandler.PostString("name", false);
+            Dictionary<string, ImageObjectInfo> mapCache = ImageObject.GetMAPCache();
+            if (!mapCache.ContainsKey(name))
             {
                 return null;
             }
@@ -274,31 +272,31 @@ namespace TallaTor
             {
                 return this.RJson("图片文件不存在：" + paths);
             }
-            ImageObjectInfo info = mAPCache[value];
+            ImageObjectInfo info = mapCache[name];
             if (info.Type != CutImageType.Cut_None)
             {
                 string ext = Path.GetExtension(path);
-                paths = string.Concat(new object[] { DateTime.Now.ToString("yy"), "/", DateTime.Now.Month, "/", DateTime.Now.Day, "/", Utils.GetGuid(0x10), ext });
-                string str3 = FileTools.GetMapPath("~/upload/") + paths;
-                FileTools.CreateDirectory(str3);
+                paths = DateTime.Now.ToString("yy") + "/" + DateTime.Now.Month + "/" + DateTime.Now.Day + "/" + Utils.GetGuid(16) + ext;
+                string thumbnailPath = FileTools.GetMapPath("~/upload/") + paths;
+                FileTools.CreateDirectory(thumbnailPath);
                 try
                 {
-                    ImageTools.ThumbnailStyle hW = ImageTools.ThumbnailStyle.Cut;
+                    ImageTools.ThumbnailStyle style = ImageTools.ThumbnailStyle.Cut;
                     switch (info.Type)
                     {
                         case CutImageType.Cut_H:
-                            hW = ImageTools.ThumbnailStyle.H;
+                            style = ImageTools.ThumbnailStyle.H;
                             break;
 
                         case CutImageType.Cut_W:
-                            hW = ImageTools.ThumbnailStyle.W;
+                            style = ImageTools.ThumbnailStyle.W;
                             break;
 
                         case CutImageType.Cut_WH:
-                            hW = ImageTools.ThumbnailStyle.HW;
+                            style = ImageTools.ThumbnailStyle.HW;
                             break;
                     }
-                    ImageTools.CreateThumbnail(path, str3, info.Width, info.Height, hW);
+                    ImageTools.CreateThumbnail(path, thumbnailPath, info.Width, info.Height, style);
                     File.Delete(path);
                 }
                 catch (Exception exception)
@@ -307,24 +305,24 @@ namespace TallaTor
                 }
             }
 
-            ImageInfo info2 = new ImageInfo();
-            info2.GUID = info.Guid;
-            info2.Name = info.Name;
-            info2.CutType = info.Type;
-            info2.Width = info.Width;
-            info2.Path = paths;
-            info2.Height = info.Height;
-            info2.Desc = HttpHandler.ToHtmlEncode(HttpHandler.PostString("desc", false));
-            bool flag = false;
-            if (Business.GetImageInfo(info2.GUID) == null)
+            ImageInfo image = new ImageInfo();
+            image.GUID = info.Guid;
+            image.Name = info.Name;
+            image.CutType = info.Type;
+            image.Width = info.Width;
+            image.Path = paths;
+            image.Height = info.Height;
+            image.Desc = HttpHandler.ToHtmlEncode(HttpHandler.PostString("desc", false));
+            bool saved = false;
+            if (Business.GetImageInfo(image.GUID) == null)
             {
-                flag = Business.AddImage(info2);
+                saved = Business.AddImage(image);
             }
             else
             {
-                flag = Business.UpdateImage(info2);
+                saved = Business.UpdateImage(image);
             }
-            if (flag)
+            if (saved)
             {
                 return this.RJson(1);
             }
@@ -334,12 +332,12 @@ namespace TallaTor
 
         public object DeleteImages()
         {
-            string text = HttpHandler.PostString("id", false);
-            if (!Regexs.IsMatch(text, @"^\d[0-9,]*\d$|^\d$",false))
+            string ids = HttpHandler.PostString("id", false);
+            if (!Regexs.IsMatch(ids, Regexs.IDS, false))
             {
                 return null;
             }
-            if (Business.DeleteImages(text))
+            if (Business.DeleteImages(ids))
             {
                 return this.RJson(1);
             }
@@ -369,10 +367,6 @@ namespace TallaTor
         {
             NetCache.Instance.Clear();
             return this.RJson(1);
-        }
-
-        public AdminUserController()
-        {
         }
 
     }

@@ -15,7 +15,7 @@ namespace TallaTor.DAL
             string commandText = "INSERT INTO [XY_AdminUser](UserName,PassWord,Sex,NickName,AddTime,Code,EMail,Status)VALUES(@UserName,@PassWord,@Sex,@NickName,@AddTime,@Code,@EMail,@Status)";
             DbParameter[] commandParameters = new DbParameter[] { 
                 base.MakeInParam("@UserName", DbType.String, 50, info.UserName), 
-                base.MakeInParam("@PassWord", DbType.String, 0x20, info.PassWord),
+                base.MakeInParam("@PassWord", DbType.String, 32, info.PassWord),
                 base.MakeInParam("@Sex", DbType.Int32, info.Sex),
                 base.MakeInParam("@NickName", DbType.String, 50, info.NickName),
                 base.MakeInParam("@Status", DbType.Int32, info.Status),
@@ -42,7 +42,7 @@ namespace TallaTor.DAL
             string commandText = "UPDATE [XY_AdminUser] SET Sex = @Sex,NickName = @NickName,Status = @Status,EMail = @EMail ,PassWord = @PassWord WHERE ID = @ID";
             DbParameter[] commandParameters = new DbParameter[] { 
                 base.MakeInParam("@ID", DbType.Int32, info.ID), 
-                base.MakeInParam("@PassWord", DbType.String, 0x20, info.PassWord),
+                base.MakeInParam("@PassWord", DbType.String, 32, info.PassWord),
                 base.MakeInParam("@Sex", DbType.Int32, info.Sex), 
                 base.MakeInParam("@NickName", DbType.String, 50, info.NickName), 
                 base.MakeInParam("@Status", DbType.Int32, info.Status), 
@@ -63,7 +63,7 @@ namespace TallaTor.DAL
 
         public bool UpdateStatus(string ids, int value)
         {
-            if (string.IsNullOrEmpty(ids) || !Regexs.IsMatch(ids, @"^\d[0-9,]*\d$|^\d$", false))
+            if (string.IsNullOrEmpty(ids) || !Regexs.IsMatch(ids, Regexs.IDS, false))
             {
                 return false;
             }
@@ -73,7 +73,7 @@ namespace TallaTor.DAL
 
         public bool Delete(string ids)
         {
-            if (string.IsNullOrEmpty(ids) || !Regexs.IsMatch(ids, @"^\d[0-9,]*\d$|^\d$", false))
+            if (string.IsNullOrEmpty(ids) || !Regexs.IsMatch(ids, Regexs.IDS, false))
             {
                 return false;
             }
@@ -97,14 +97,14 @@ namespace TallaTor.DAL
         public AdminUserInfo Login(string userName, string passWord)
         {
             string commandText = "SELECT * FROM XY_AdminUser WHERE UserName = @UserName AND PassWord = @PassWord";
-            DbParameter[] commandParameters = new DbParameter[] { base.MakeInParam("@UserName", DbType.String, 50, userName), base.MakeInParam("@PassWord", DbType.String, 0x20, passWord) };
+            DbParameter[] commandParameters = new DbParameter[] { base.MakeInParam("@UserName", DbType.String, 50, userName), base.MakeInParam("@PassWord", DbType.String, 32, passWord) };
             return ToList.ToAdminUser(base.ExecuteDataTable(CommandType.Text, commandText, commandParameters)).FirstDefault<AdminUserInfo>();
         }
 
         public bool UpdateLoginState(string userName, string guid, string ip)
         {
             string commandText = "UPDATE XY_AdminUser SET [Count] = ISNULL([Count],0) + 1 , LastTime = LoginTime,LoginTime = GetDate(),Code = @Guid,LoginIp = @LoginIp WHERE UserName = @UserName";
-            DbParameter[] commandParameters = new DbParameter[] { base.MakeInParam("@Guid", DbType.String, 0x20, guid), base.MakeInParam("@UserName", DbType.String, 50, userName), base.MakeInParam("@LoginIp", DbType.String, 20, ip) };
+            DbParameter[] commandParameters = new DbParameter[] { base.MakeInParam("@Guid", DbType.String, 32, guid), base.MakeInParam("@UserName", DbType.String, 50, userName), base.MakeInParam("@LoginIp", DbType.String, 20, ip) };
             return (base.ExecuteNonQuery(CommandType.Text, commandText, commandParameters) > 0);
         }
 

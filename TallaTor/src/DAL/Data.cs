@@ -132,7 +132,7 @@ namespace TallaTor.DAL
         /// </summary>
         public List<ImageInfo> GetImagesList(int pageID, int pageSize, ref int pageCount)
         {
-            DataTable dt = PageList("XY_Images", pageID, pageSize, "", (List<DbParameter>)null, ref pageCount);
+            DataTable dt = PageList("XY_Images", pageID, pageSize, "", null, ref pageCount);
 
             return dt.ToImages();
         }
