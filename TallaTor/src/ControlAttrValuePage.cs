@@ -158,8 +158,7 @@ namespace TallaTor
                 object oValue = _dictionaryAttr[mVisibleName];
                 if (oValue is bool)
                 {
-                    bool v = (bool)oValue;
-                    return v;
+                    return (bool)oValue;
                 }
             }
             return true;

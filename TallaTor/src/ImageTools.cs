@@ -254,11 +254,11 @@ namespace TallaTor
         /// <param name="cutHeight"></param>
         /// <param name="left"></param>
         /// <param name="top"></param>
-        public static void CutImage(string path, string savePath, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHieght)
+        public static void CutImage(string path, string savePath, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHeight)
         {
             using (Image image = Image.FromFile(path))
             {
-                CutImage(image, savePath, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHieght);
+                CutImage(image, savePath, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHeight);
 
             }
         }
@@ -273,9 +273,9 @@ namespace TallaTor
         /// <param name="cutHeight"></param>
         /// <param name="left"></param>
         /// <param name="top"></param>
-        public static void CutImage(Image formerlyImg, string savePath, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHieght)
+        public static void CutImage(Image formerlyImg, string savePath, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHeight)
         {
-            using (Image image = new Bitmap(saveWidth, saveHieght))
+            using (Image image = new Bitmap(saveWidth, saveHeight))
             {
                 using (Graphics graphics = Graphics.FromImage(image))
                 {
@@ -296,7 +296,7 @@ namespace TallaTor
                     graphics.SmoothingMode = SmoothingMode.HighQuality;
                     graphics.Clear(Color.Transparent);
                     // Fractional coordinates are truncated when cast to int.
-                    graphics.DrawImage(formerlyImg, new Rectangle(0, 0, saveWidth, saveHieght), new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight), GraphicsUnit.Pixel);
+                    graphics.DrawImage(formerlyImg, new Rectangle(0, 0, saveWidth, saveHeight), new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight), GraphicsUnit.Pixel);
                     FileTools.IsDirectory(Path.GetDirectoryName(savePath), true, true);
                     image.Save(savePath, System.Drawing.Imaging.ImageFormat.Jpeg);
 
@@ -308,15 +308,15 @@ namespace TallaTor
         /// <summary>
         /// The returned bitmap is new and owned by the caller; the source image is disposed here.
         /// </summary>
-        private static Image CutImage(string path, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHieght)
+        private static Image CutImage(string path, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHeight)
         {
             using (Image image = Image.FromFile(path))
             {
-                return CutImage(image, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHieght);
+                return CutImage(image, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHeight);
             }
         }
 
-        private static Image CutImage(Image formerlyImg, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHieght)
+        private static Image CutImage(Image formerlyImg, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHeight)
         {
             int fw = formerlyImg.Width;
             int fh = formerlyImg.Height;
@@ -327,7 +327,7 @@ namespace TallaTor
                 left = fw / showWidth * left;
                 top = fh / showHeight * top;
             }
-            return CutImage(formerlyImg, new Rectangle(0, 0, saveWidth, saveHieght), new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight));
+            return CutImage(formerlyImg, new Rectangle(0, 0, saveWidth, saveHeight), new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight));
         }
 
         /// <summary> 
@@ -354,11 +354,11 @@ namespace TallaTor
         /// Crops every frame of an animated GIF into a new multi-frame GIF. Paths not ending in
         /// .gif, and single-frame GIFs, go through the JPEG CutImage instead.
         /// </summary>
-        public static void CutGifImage(string path, string savePath, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHieght)
+        public static void CutGifImage(string path, string savePath, float showWidth, float showHeight, float cutWidth, float cutHeight, float left, float top, int saveWidth, int saveHeight)
         {
             if (!path.EndsWith(".gif", StringComparison.CurrentCultureIgnoreCase))
             {
-                CutImage(path, savePath, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHieght);
+                CutImage(path, savePath, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHeight);
                 return;
             }
             using (Image image = Image.FromFile(path))
@@ -367,7 +367,7 @@ namespace TallaTor
                 int frameCount = image.GetFrameCount(dimension);
                 if (frameCount == 1)//静态图
                 {
-                    CutImage(image, savePath, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHieght);
+                    CutImage(image, savePath, showWidth, showHeight, cutWidth, cutHeight, left, top, saveWidth, saveHeight);
                     return;
                 }
                 int fw = image.Width;
@@ -379,11 +379,11 @@ namespace TallaTor
                     left = fw / showWidth * left;
                     top = fh / showHeight * top;
                 }
-                Rectangle destRect = new Rectangle(0, 0, saveWidth, saveHieght);
+                Rectangle destRect = new Rectangle(0, 0, saveWidth, saveHeight);
                 Rectangle srcRect = new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight);
-                using (Image image2 = new Bitmap(saveWidth, saveHieght))
+                using (Image image2 = new Bitmap(saveWidth, saveHeight))
                 {
-                    using (Image newGif = new Bitmap(saveWidth, saveHieght))//图片缓存的第一张
+                    using (Image newGif = new Bitmap(saveWidth, saveHeight))//图片缓存的第一张
                     {
                         using (Graphics graphics = Graphics.FromImage(image2))
                         {
@@ -476,11 +476,11 @@ namespace TallaTor
             return null;
         }
         //编码实用程序成员，BindProperty作用是把该Gif图片的属性植入待写入数据文件的图片中.
-        private static void BindProperty(Image a, Image b)
+        private static void BindProperty(Image source, Image target)
         {
-            for (int i = 0; i < a.PropertyItems.Length; i++)
+            for (int i = 0; i < source.PropertyItems.Length; i++)
             {
-                b.SetPropertyItem(a.PropertyItems[i]);
+                target.SetPropertyItem(source.PropertyItems[i]);
             }
         }
 
@@ -525,8 +525,8 @@ namespace TallaTor
             {
                 width += 20;
                 height += 20;
-                rx = 10;
-                ry = 10;
+                rx = ImageFeaturesInfo.EllipsePaddingWidth;
+                ry = ImageFeaturesInfo.EllipsePaddingWidth;
             }
             else if (info.PImageStyle == ImageStyle.Circle)
             {
@@ -550,7 +550,7 @@ namespace TallaTor
                 image = new Bitmap(pint.Item2, pint.Item3);
                 graphics = Graphics.FromImage(image);
                 brush = new SolidBrush(info.PColor);
-                pen = new Pen(brush, 4f);
+                pen = new Pen(brush, ImageFeaturesInfo.Border);
                 if (info.Rotate > 0)
                 {
                     graphics.RotateTransform(info.Rotate);
@@ -591,7 +591,7 @@ namespace TallaTor
         public static Point GetFontSize(string word, Font f)
         {
             var size = TextRenderer.MeasureText(word, f);
-            return new Point((int)size.Width, (int)size.Height);
+            return new Point(size.Width, size.Height);
         }
 
         /// <summary>

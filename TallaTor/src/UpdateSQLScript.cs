@@ -39,9 +39,7 @@ namespace TallaTor
             List<Tuple<long, string>> FileList = null;
             if (HttpContext.Current.Session["UpdateSQLFile"] != null)
             {
-                var files = HttpContext.Current.Session["UpdateSQLFile"];
-
-                FileList = files as List<Tuple<long, string>>;
+                FileList = HttpContext.Current.Session["UpdateSQLFile"] as List<Tuple<long, string>>;
             }
             else
             {
