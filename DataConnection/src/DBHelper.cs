@@ -91,11 +91,11 @@ namespace DataConnection
         /// <param name="commandText">sql语句</param>
         /// <param name="commandParameters">参数列表</param>
         /// <returns></returns>
-        public DataSet ExecuteDataset(DbTransaction transation, CommandType commandType, string commandText, DbParameter[] commandParameters = null)
+        public DataSet ExecuteDataset(DbTransaction transaction, CommandType commandType, string commandText, DbParameter[] commandParameters = null)
         {
-            if (transation == null) throw new ArgumentNullException("transation");
+            if (transaction == null) throw new ArgumentNullException("transaction");
 
-            return ExecuteDataset(transation.Connection, commandType, commandText, commandParameters, transation);
+            return ExecuteDataset(transaction.Connection, commandType, commandText, commandParameters, transaction);
 
         }
 

@@ -11,7 +11,7 @@ namespace DataConnection
     /// </summary>
     internal class DbProvider
     {
-        private static object lockOjbect = new object();
+        private static object lockObject = new object();
         /// <summary>
         /// 数据匡提供者类型
         /// </summary>
@@ -104,7 +104,7 @@ namespace DataConnection
             // Add; the concurrent table lets reads elsewhere take no lock.
             if (!DbProviderFactorys.ContainsKey(name))
             {
-                lock (lockOjbect)
+                lock (lockObject)
                 {
                     if (!DbProviderFactorys.ContainsKey(name))
                     {

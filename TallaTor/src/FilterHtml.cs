@@ -162,7 +162,7 @@ namespace TallaTor
             SetHtmlTagAttrNameValue(_SBHtml, node, attrNames);
         }
 
-        private void SetHtmlTagAttrNameValue(StringBuilder sbHmlt, HtmlAgilityPack.HtmlNode node, params string[] attrNames)
+        private void SetHtmlTagAttrNameValue(StringBuilder sbHtml, HtmlAgilityPack.HtmlNode node, params string[] attrNames)
         {
             if (attrNames.IsNull())
             {
@@ -173,7 +173,7 @@ namespace TallaTor
             {
                 if (node.Attributes[attrName] != null)
                 {
-                    sbHmlt.Append(" " + attrName + "=\"" + EncodeAttributeValue(node.Attributes[attrName].Value.ToString()) + "\"");
+                    sbHtml.Append(" " + attrName + "=\"" + EncodeAttributeValue(node.Attributes[attrName].Value.ToString()) + "\"");
                 }
             }
         }

@@ -118,32 +118,32 @@ namespace TallaTor
         }
 
         /// <summary>
-        /// 得到User表的PassWrod
+        /// 得到User表的PassWord
         /// </summary>
-        public static string GetUserPassWord(string userName, string passWrod)
+        public static string GetUserPassWord(string userName, string passWord)
         {
-            string str1 = userName.ToLower() + passWrod;
-            string str2 = SecreteManager.Instance.Info.PassWrodKeyCode;
+            string value = userName.ToLower() + passWord;
+            string keyCode = SecreteManager.Instance.Info.PassWrodKeyCode;
 
-            if (string.IsNullOrWhiteSpace(str2))
+            if (string.IsNullOrWhiteSpace(keyCode))
             {
-                return System.Framework.Security.Cryptography.ToMD5(str1);
+                return System.Framework.Security.Cryptography.ToMD5(value);
             }
 
-            int num = Math.Max(str1.Length, str2.Length);
+            int length = Math.Max(value.Length, keyCode.Length);
 
             StringBuilder sb = new StringBuilder();
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < length; i++)
             {
-                if (str1.Length > i)
+                if (value.Length > i)
                 {
-                    sb.Append(str1[i]);
+                    sb.Append(value[i]);
                 }
 
-                if (str2.Length > i)
+                if (keyCode.Length > i)
                 {
-                    sb.Append(str2[i]);
+                    sb.Append(keyCode[i]);
                 }
             }
 

@@ -23,17 +23,17 @@ namespace DataConnection.Config
             XmlNodeList list = XMLNODE.SelectNodes("/dbconfig/dbname");
             if (list.Count > 0)
             {
-                string tpye = null, invariantName = null;
+                string type = null, invariantName = null;
                 foreach (XmlNode node in list[0].ChildNodes)
                 {
                     if (node.NodeType != XmlNodeType.Element) continue;
-                    tpye = node.Attributes["type"].Value;
+                    type = node.Attributes["type"].Value;
                     invariantName = node.Attributes["invariantName"].Value;
-                    if (bllNames.ContainsKey(tpye))
+                    if (bllNames.ContainsKey(type))
                     {
-                        bllNames.Remove(tpye);
+                        bllNames.Remove(type);
                     }
-                    bllNames.Add(tpye, invariantName);
+                    bllNames.Add(type, invariantName);
                 }
             }
         }
@@ -58,7 +58,7 @@ namespace DataConnection.Config
                     // Each entry gets its own DBHelper, so entries never share a connection
                     // string.
                     dbhelper = new DBHelper(type);
-                    dbhelper.ConnectionString = GetConnenction(node.InnerText);
+                    dbhelper.ConnectionString = GetConnection(node.InnerText);
                     if (node.Attributes["default"]!=null && node.Attributes["default"].Value.ToLower()== "true")
                     {
                         defDbhelper = dbhelper;
@@ -83,13 +83,13 @@ namespace DataConnection.Config
         /// "{rootPath}" is replaced by the base directory, which usually ends with a separator, so
         /// "{rootPath}App_Data\\a.db" joins without an extra slash.
         /// </summary>
-        private string GetConnenction(string conneciton)
+        private string GetConnection(string connection)
         {
-            if (conneciton.Contains("{rootPath}"))
+            if (connection.Contains("{rootPath}"))
             {
-                conneciton = conneciton.Replace("{rootPath}", AppDomain.CurrentDomain.BaseDirectory);
+                connection = connection.Replace("{rootPath}", AppDomain.CurrentDomain.BaseDirectory);
             }
-            return conneciton;
+            return connection;
         }
 
         /// <summary>

@@ -105,14 +105,14 @@ namespace System.Framework.Security
             int[] intArray = CharacterOperate.ToIntArrays(sb.ToString());
 
             StringBuilder sbd = new StringBuilder();
-            int countIndeax = 0;
+            int countIndex = 0;
             for (int i = 0; i < length; i++)
             {
-                sbd.Append(strs[countIndeax].Substring(intArray[i], 1));
-                countIndeax++;
-                if (countIndeax >= strs.Length)
+                sbd.Append(strs[countIndex].Substring(intArray[i], 1));
+                countIndex++;
+                if (countIndex >= strs.Length)
                 {
-                    countIndeax = 0;
+                    countIndex = 0;
                 }
             }
 

@@ -79,7 +79,7 @@ namespace TallaTor.Entity
         /// </summary>
         /// <param name="key"></param>
         /// <returns></returns>
-        public T GetPageValue<T>(string key, T defvaule)
+        public T GetPageValue<T>(string key, T defValue)
         {
             if (GetProperty().ContainsKey(key))
             {
@@ -89,7 +89,7 @@ namespace TallaTor.Entity
                     return (T)oValue;
                 }
             }
-            return defvaule;
+            return defValue;
         }
 
 

@@ -147,7 +147,7 @@ namespace TallaTor.Pages
             }
             return null;
         }
-        public T GetPageValue<T>(string key, T defvaule)
+        public T GetPageValue<T>(string key, T defValue)
         {
             if (PPageValue.ContainsKey(key))
             {
@@ -157,7 +157,7 @@ namespace TallaTor.Pages
                     return (T)value;
                 }
             }
-            return defvaule;
+            return defValue;
         }
         public T GetPageValue<T>(string key, out bool success)
         {
